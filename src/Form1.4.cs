@@ -1,0 +1,198 @@
+using System;
+using System.Windows.Forms;
+using System.Security.Policy;
+using System.Runtime.CompilerServices;
+
+namespace PSTtoMBOXConverter
+{
+    public partial class Form1 : Form
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void button_FacebookVisit_Click(object sender, EventArgs e)
+        {
+            // Process.Start with a plain string uses the shell, so the system's default handler
+            // opens it.
+            System.Diagnostics.Process.Start(Strings.facebook);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void button_Cancel_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void menuItem1_Click(object sender, EventArgs e)
+        {
+            // Sender and event args are passed as null, so ButtonBrowse_Click must not depend on
+            // them.
+            ButtonBrowse_Click(null, null);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void menuItem2_Click(object sender, EventArgs e)
+        {
+            // Sender and event args are passed as null, so ButtonLoadData_Click must not depend on
+            // them.
+            ButtonLoadData_Click(null, null);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Exit_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void menuItem3_Click(object sender, EventArgs e)
+        {
+            System.Diagnostics.Process.Start(Strings.facebook);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void activate_ForTrial_ByInstanceVariable(object sender, EventArgs e)
+        {
+            ActivationForm actFrm = null;
+            if (actFrm == null)
+            {
+                // Disable the main form while the activation window is open; the FormClosed
+                // handler below turns it back on.
+                this.Enabled = false;
+                actFrm = new ActivationForm();
+                actFrm.Owner = this;
+                // Hand over lc before ShowDialog, so the activation window has it from the start.
+                actFrm.lc = lc;
+                actFrm.StartPosition = FormStartPosition.CenterScreen;
+                actFrm.FormClosed += delegate (object i, FormClosedEventArgs arg)
+                {
+                    actFrm = null;
+                    Enabled = true;
+                };
+                actFrm.ShowDialog();
+               
+            }
+            // This runs only after ShowDialog returns, so the title and Text2 reflect any
+            // activation done in the dialog.
+            Set_ProductTitle_Activation();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void aboutMenuitem_Design(object sender, EventArgs e)
+        {
+            AboutForm abForm = null;
+            if (abForm == null)
+            {
+                abForm = new AboutForm();
+                abForm.Owner = this;
+                abForm.SetInitSetting(initSetting);
+                abForm.SetTrvText(trvPstFileNameSelectedNode);
+                abForm.Set_Lisence(lc);
+                // Text2 holds whatever Set_ProductTitle_Activation last stored, either the
+                // unlimited or the days text.
+                abForm.MessageMove(Text2);
+                abForm.StartPosition = FormStartPosition.CenterScreen;
+                abForm.FormClosed += delegate (object i, FormClosedEventArgs arg)
+                {
+                    abForm = null;
+                };
+                abForm.ShowDialog();
+                
+            }
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void FormMain_Show()
+        {
+            treeView1.ImageList = imageList1;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Set_ProductTitle_Activation()
+        {
+            // When activation succeeds, use the full title and the unlimited text; otherwise use
+            // the trial title and the days text.
+            if (software_activation() == true)
+            {
+                try
+                {
+                    Text2 = Strings.unlimited;
+                    this.Text = Strings.appTitle;
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+            }
+            else
+            {
+                try
+                {
+                    Text2 = Strings.days;
+                    this.Text = Strings.appTitleTrial;
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+            }
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void treeView1_Begin()
+        {
+            // Every BeginUpdate needs a matching EndUpdate call, or the tree stops repainting.
+            treeView1.BeginUpdate();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void treeView1_End()
+        {
+            treeView1.EndUpdate();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void treeView1_Disable()
+        {
+            treeView1.Enabled = false;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void TreeViewGUIErrorClear()
+        {
+            // After an error, reset the progress bar and status text and let the user use the tree
+            // again.
+            toolStripProgressBar1.Value = 0;
+            toolStripStatusLabel1.Text = "";
+            treeView1.Enabled = true;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void FormMain_CloseError(object sender, FormClosedEventArgs e)
+        {
+
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void trvFileFolders_Clear()
+        {
+            treeView1.Nodes.Clear();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void treeView1_Enable()
+        {
+            treeView1.Enabled = true;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void realObjectListView_Clear()
+        {
+            realObjectListView.ClearObjects();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LV_Mailinfo_Clear()
+        {
+            treeView1.Nodes.Clear();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void TreeView_Enable()
+        {
+            treeView1.Enabled = true;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void realObjectListView1_Clear()
+        {
+            realObjectListView.ClearObjects();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void treeView1_Expand()
+        {
+            toolStripProgressBar1.Value = 0;
+            treeView1.ExpandAll();
+        }
+    }
+}
