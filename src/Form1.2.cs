@@ -310,7 +310,7 @@ namespace PSTtoMBOXConverter
             }
 
             // ShowDialog blocks, so activation is checked only after the dialog has closed.
-            CheckAct();
+            Set_ProductTitle_Activation();
         }
        
         private string CreateMD5(string input)
@@ -343,7 +343,7 @@ namespace PSTtoMBOXConverter
         {
             // Requires the navigator to have a root node. No child nodes under it means no folders
             // have been loaded.
-            if (getNoOfnode(mtvNavigator.Nodes[0].Nodes) == 0)
+            if (CountCheckedLeafNodes(mtvNavigator.Nodes[0].Nodes) == 0)
             {
                 MessageBox.Show("Load source before exporting");
                 return;
@@ -351,9 +351,9 @@ namespace PSTtoMBOXConverter
 
             ExportPSTtoMBOXData frm = new ExportPSTtoMBOXData();            
             frm.Owner = this;
-            frm.tempPath = datapath;
+            frm.tempPath = tempDirectory;
             frm.treeView = mtvNavigator;
-            frm.SoftwareAs = SoftwareTitle;
+            frm.SoftwareAs = Text;
             frm.SourcePSTPath = fileName;
             frm.FolderList = folderList;
             frm.DestinationStoreName = storeName;
@@ -410,7 +410,7 @@ namespace PSTtoMBOXConverter
                         // Folder extraction runs on a background worker. No completion handler is
                         // attached, so the status text below is set as soon as the worker starts.
                         BackgroundWorker workerOpenPST = new BackgroundWorker();
-                        workerOpenPST.DoWork += new DoWorkEventHandler(ExtractFoldersFromPST);
+                        workerOpenPST.DoWork += new DoWorkEventHandler(LoadFoldersWorker_DoWork);
                         workerOpenPST.RunWorkerAsync();
                     }
                     catch
@@ -471,7 +471,7 @@ namespace PSTtoMBOXConverter
                     try
                     {
                         BackgroundWorker workerOpenPST = new BackgroundWorker();
-                        workerOpenPST.DoWork += new DoWorkEventHandler(ExtractFoldersFromPST);
+                        workerOpenPST.DoWork += new DoWorkEventHandler(LoadFoldersWorker_DoWork);
                         workerOpenPST.RunWorkerAsync();
                     }
                     catch

@@ -13,7 +13,7 @@ namespace PSTtoMBOXConverter
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnMessageSelected(object sender, EventArgs e)
 		{
-			object selectedObject = ((ObjectListView)messageListView).SelectedObject;
+			object selectedObject = ((ObjectListView)lstvMailHeader).SelectedObject;
 			string messageNumber = "";
 			if (selectedObject == null)
 			{
@@ -26,7 +26,7 @@ namespace PSTtoMBOXConverter
 				try
 				{
 					int index = int.Parse(messageNumber);
-					MapiMessage message = (searchResult.MessageList != null) ? searchResult.MessageList[index] : loadedMessages[index];
+					MapiMessage message = (searchResult.MessageList != null) ? searchResult.MessageList[index] : msgList[index];
 					string toList = "";
 					string ccList = "";
 					string bccList = "";
@@ -69,7 +69,7 @@ namespace PSTtoMBOXConverter
 								{
 									continue;
 								}
-								SaveAttachmentToFile(attachmentPath, attachment.BinaryData);
+								WriteBytesToFile(attachmentPath, attachment.BinaryData);
 								lvAttachments.Items.Add(attachment.FileName, attachmentIcons.AddFileIcon(attachmentPath));
 							}
 							catch

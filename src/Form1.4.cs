@@ -22,16 +22,16 @@ namespace PSTtoMBOXConverter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void menuItem1_Click(object sender, EventArgs e)
         {
-            // Sender and event args are passed as null, so ButtonBrowse_Click must not depend on
+            // Sender and event args are passed as null, so BtbOpenMail must not depend on
             // them.
-            ButtonBrowse_Click(null, null);
+            BtbOpenMail(null, null);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void menuItem2_Click(object sender, EventArgs e)
         {
-            // Sender and event args are passed as null, so ButtonLoadData_Click must not depend on
+            // Sender and event args are passed as null, so ExportAllMail must not depend on
             // them.
-            ButtonLoadData_Click(null, null);
+            ExportAllMail(null, null);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Exit_Click(object sender, EventArgs e)
@@ -96,7 +96,7 @@ namespace PSTtoMBOXConverter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormMain_Show()
         {
-            treeView1.ImageList = imageList1;
+            mtvNavigator.ImageList = imageList1;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Set_ProductTitle_Activation()
@@ -132,17 +132,17 @@ namespace PSTtoMBOXConverter
         private void treeView1_Begin()
         {
             // Every BeginUpdate needs a matching EndUpdate call, or the tree stops repainting.
-            treeView1.BeginUpdate();
+            mtvNavigator.BeginUpdate();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_End()
         {
-            treeView1.EndUpdate();
+            mtvNavigator.EndUpdate();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Disable()
         {
-            treeView1.Enabled = false;
+            mtvNavigator.Enabled = false;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TreeViewGUIErrorClear()
@@ -150,8 +150,8 @@ namespace PSTtoMBOXConverter
             // After an error, reset the progress bar and status text and let the user use the tree
             // again.
             toolStripProgressBar1.Value = 0;
-            toolStripStatusLabel1.Text = "";
-            treeView1.Enabled = true;
+            toolStrpLblMsg.Text = "";
+            mtvNavigator.Enabled = true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void FormMain_CloseError(object sender, FormClosedEventArgs e)
@@ -161,38 +161,38 @@ namespace PSTtoMBOXConverter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void trvFileFolders_Clear()
         {
-            treeView1.Nodes.Clear();
+            mtvNavigator.Nodes.Clear();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Enable()
         {
-            treeView1.Enabled = true;
+            mtvNavigator.Enabled = true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void realObjectListView_Clear()
         {
-            realObjectListView.ClearObjects();
+            lstvMailHeader.ClearObjects();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LV_Mailinfo_Clear()
         {
-            treeView1.Nodes.Clear();
+            mtvNavigator.Nodes.Clear();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TreeView_Enable()
         {
-            treeView1.Enabled = true;
+            mtvNavigator.Enabled = true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void realObjectListView1_Clear()
         {
-            realObjectListView.ClearObjects();
+            lstvMailHeader.ClearObjects();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Expand()
         {
             toolStripProgressBar1.Value = 0;
-            treeView1.ExpandAll();
+            mtvNavigator.ExpandAll();
         }
     }
 }

@@ -19,11 +19,11 @@ namespace PSTtoMBOXConverter
     {
         public Form1()
         {
-            Ld5At5tgff = "";
-            JjJAH9NLYW = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xC96);
+            fileName = "";
+            Text2 = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xC96);
             NujATcQadM = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xCA2);
             HSPAqRHKRl = "";
-            wxyAwLRTxY = "";
+            trvPstFileNameSelectedNode = "";
             PToAMUGqbL = "";
             x5iAEhApsk = "";
             kDrA9EnLUX = "";
@@ -32,12 +32,12 @@ namespace PSTtoMBOXConverter
             lc = new Lisense();
             LpYAXAOidO = new ImageList();
             tJ7AW0ItZ4 = new ImageList();
-            mhFAviPVij = new InitSetting();
-            tJDAjE9lTI = new List<clsFolderList>();
-            Jt6Amg2MvA = new List<MapiMessage>();
-            tC6ALXkQra = new List<clsMessageHeader>();
+            initSetting = new InitSetting();
+            folderList = new List<clsFolderList>();
+            msgList = new List<MapiMessage>();
+            msgListHeader = new List<clsMessageHeader>();
             // Runs after every field is set, so it sees the created lists and image lists.
-            lWwU1762M();
+            InitializeComponent();
         }
 
         #region Events
@@ -45,9 +45,9 @@ namespace PSTtoMBOXConverter
         private void Form1_Load(object sender, EventArgs e)
         {
             form_laodInit("");
-            // Invoke from the UI thread runs fHmVAvkpI synchronously before the image lists are
+            // Invoke from the UI thread runs FormMain_Show synchronously before the image lists are
             // set up.
-            xRgUEphPKS.Invoke(new MethodInvoker(fHmVAvkpI));
+            mtvNavigator.Invoke(new MethodInvoker(FormMain_Show));
             try
             {
                 LpYAXAOidO.ColorDepth = ColorDepth.Depth32Bit;
@@ -56,16 +56,16 @@ namespace PSTtoMBOXConverter
                 tJ7AW0ItZ4.ImageSize = new Size(16, 16);
                 // The colour depth and size are set before the lists are handed to any control. If
                 // anything here throws, the list view is left without image lists.
-                HD5AY74AZt = new IconListManager(LpYAXAOidO, tJ7AW0ItZ4);
-                WySUrICwcU.SmallImageList = LpYAXAOidO;
-                WySUrICwcU.LargeImageList = tJ7AW0ItZ4;
+                attachmentIcons = new IconListManager(LpYAXAOidO, tJ7AW0ItZ4);
+                lvAttachments.SmallImageList = LpYAXAOidO;
+                lvAttachments.LargeImageList = tJ7AW0ItZ4;
             }
             catch
             {
             }
-            OurU53Pabc.Text = "";
+            toolStrpLblMsg.Text = "";
             // GetTempPath returns the path with a trailing separator.
-            agYAxBNHdj = System.IO.Path.GetTempPath();
+            tempDirectory = System.IO.Path.GetTempPath();
             // Runs last in load so the window is built before the worker sets the title.
             StartLicenseCheck();
             InitColumnImageGetters();
@@ -83,7 +83,7 @@ namespace PSTtoMBOXConverter
 
         void ToggleSelectedItemsCheck()
         {
-            foreach (OLVListItem item in uneUDRBC5B.SelectedItems)
+            foreach (OLVListItem item in lstvMailHeader.SelectedItems)
             {
                 // Each item flips on its own, so a mixed selection stays mixed.
                 item.Checked = !item.Checked;
@@ -118,18 +118,19 @@ namespace PSTtoMBOXConverter
         void bw_DoWork(object sender, DoWorkEventArgs e)
         {
             // The worker runs on a pool thread, so InvokeRequired is true whenever it is started
-            // by RunWorkerAsync. It then marshals pNmzYMC3f and returns. The code below runs only
-            // when called on the UI thread, where setting Text is allowed.
-            if (this.InvokeRequired)
+            // by RunWorkerAsync. It then marshals Set_ProductTitle_Activation and returns. The code below runs only
+            // when called on the UI thread, where setting Text is allowed. The tree is asked, as
+            // Mono never marks a Form with the thread that created it.
+            if (mtvNavigator.InvokeRequired)
             {
-                this.Invoke(new MethodInvoker(pNmzYMC3f));
+                this.Invoke(new MethodInvoker(Set_ProductTitle_Activation));
                 return;
             }
             if (software_activation())
             {
                 try
                 {
-                    JjJAH9NLYW = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xD0E);
+                    Text2 = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xD0E);
                     Text = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xD1A);
                 }
                 catch (Exception ex)
@@ -141,7 +142,7 @@ namespace PSTtoMBOXConverter
             {
                 try
                 {
-                    JjJAH9NLYW = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xC96);
+                    Text2 = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xC96);
                     Text = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xD96);
                 }
                 catch (Exception ex)
@@ -176,13 +177,13 @@ namespace PSTtoMBOXConverter
             // 20 and 30 leaves 6 characters (offsets 8-9, 18-19, 28-29), which are parsed as the
             // date. Replace drops every occurrence of a block, so matching text elsewhere in the
             // value is removed too.
-            if (wxyAwLRTxY != "" && wxyAwLRTxY.Length == 38)
+            if (trvPstFileNameSelectedNode != "" && trvPstFileNameSelectedNode.Length == 38)
             {
-                string sDates = wxyAwLRTxY;
-                sDates = sDates.Replace(wxyAwLRTxY.Substring(0, 8), "");
-                sDates = sDates.Replace(wxyAwLRTxY.Substring(10, 8), "");
-                sDates = sDates.Replace(wxyAwLRTxY.Substring(20, 8), "");
-                sDates = sDates.Replace(wxyAwLRTxY.Substring(30, 8), "");
+                string sDates = trvPstFileNameSelectedNode;
+                sDates = sDates.Replace(trvPstFileNameSelectedNode.Substring(0, 8), "");
+                sDates = sDates.Replace(trvPstFileNameSelectedNode.Substring(10, 8), "");
+                sDates = sDates.Replace(trvPstFileNameSelectedNode.Substring(20, 8), "");
+                sDates = sDates.Replace(trvPstFileNameSelectedNode.Substring(30, 8), "");
                 result = sDates;
             }
             if (result != "")
@@ -273,7 +274,7 @@ namespace PSTtoMBOXConverter
                 sVal = PToAMUGqbL;
                 // If decoding throws, the assignment is skipped and sVal keeps the raw registry
                 // text. XDocument.Parse below then fails inside its own try.
-                sVal = DecompressString(cLs0IfoFS(sVal));
+                sVal = DecompressString(Decode(sVal));
             }
             catch
             {
@@ -385,7 +386,7 @@ namespace PSTtoMBOXConverter
             return Convert.ToBase64String(gzBuffer);
         }
 
-        void SaveLicenseKey(string key)
+        internal void SaveLicenseKey(string key)
         {
             // With false, a missing subkey is not an error. Recreating the key leaves only the
             // single licence value.
@@ -538,7 +539,7 @@ namespace PSTtoMBOXConverter
 
         private void xRgUEphPKS_AfterCheck(object sender, TreeViewEventArgs e)
         {
-            xRgUEphPKS.Invoke(new MethodInvoker(Ot6USO56ys));
+            mtvNavigator.Invoke(new MethodInvoker(treeView1_Begin));
             if (e.Node.Checked)
             {
                 CheckAllChildNodes(e.Node, true);
@@ -547,7 +548,7 @@ namespace PSTtoMBOXConverter
             {
                 CheckAllChildNodes(e.Node, false);
             }
-            xRgUEphPKS.Invoke(new MethodInvoker(UM4UUxdfcC));
+            mtvNavigator.Invoke(new MethodInvoker(treeView1_End));
         }
 
         private bool CheckAllChildNodes(TreeNode n, bool isChecked)
@@ -575,27 +576,27 @@ namespace PSTtoMBOXConverter
         {          
             try
             {
-                TreeNode tn = xRgUEphPKS.SelectedNode;
+                TreeNode tn = mtvNavigator.SelectedNode;
                 kDrA9EnLUX = "";
                 string path = tn.FullPath;
-                CDlA3cCiLo = null;
-                foreach (clsFolderList fi in tJDAjE9lTI)
+                searchResult = null;
+                foreach (clsFolderList fi in folderList)
                 {
                     // The match is by TreeNode reference. Selecting a node with no entry leaves
                     // the message list as it was.
                     if (fi.TreeNode == tn)
                     {
-                        CDlA3cCiLo = fi;
+                        searchResult = fi;
                         break;
                     }
                 }
 
-                if (CDlA3cCiLo != null)
+                if (searchResult != null)
                 {
-                    uneUDRBC5B.ClearObjects();
-                    tC6ALXkQra = new List<clsMessageHeader>();
-                    Jt6Amg2MvA = new List<MapiMessage>();
-                    if (CDlA3cCiLo.MessageHeaderList == null)
+                    lstvMailHeader.ClearObjects();
+                    msgListHeader = new List<clsMessageHeader>();
+                    msgList = new List<MapiMessage>();
+                    if (searchResult.MessageHeaderList == null)
                     {
                         BackgroundWorker bw = new BackgroundWorker();
                         bw.DoWork += new DoWorkEventHandler(bw_DoWork_dowork);
@@ -605,9 +606,9 @@ namespace PSTtoMBOXConverter
                     {
                         // The tree is disabled while cached headers are added, so the selection
                         // cannot change during the add.
-                        xRgUEphPKS.Enabled = false;
-                        uneUDRBC5B.AddObjects(CDlA3cCiLo.MessageHeaderList);
-                        xRgUEphPKS.Enabled = true;
+                        mtvNavigator.Enabled = false;
+                        lstvMailHeader.AddObjects(searchResult.MessageHeaderList);
+                        mtvNavigator.Enabled = true;
                     }
                 }
             }            
@@ -619,37 +620,37 @@ namespace PSTtoMBOXConverter
 
         private void bw_DoWork_dowork(object sender, DoWorkEventArgs e)
         {
-            if (xRgUEphPKS.InvokeRequired)
+            if (mtvNavigator.InvokeRequired)
             {
-                xRgUEphPKS.Invoke(new MethodInvoker(delegate
+                mtvNavigator.Invoke(new MethodInvoker(delegate
                 {
-                    xRgUEphPKS.Enabled = false;
+                    mtvNavigator.Enabled = false;
                 }));
             }
             else
             {
-                xRgUEphPKS.Enabled = false;
+                mtvNavigator.Enabled = false;
             }
 
-            // HyWj2cBQD receives the CDlA3cCiLo field set by the selection handler.
-            HyWj2cBQD(CDlA3cCiLo);
+            // LoadFolderContents receives the searchResult field set by the selection handler.
+            LoadFolderContents(searchResult);
 
-            if (xRgUEphPKS.InvokeRequired)
+            if (mtvNavigator.InvokeRequired)
             {
-                xRgUEphPKS.Invoke(new MethodInvoker(delegate
+                mtvNavigator.Invoke(new MethodInvoker(delegate
                 {
-                    xRgUEphPKS.Enabled = true;
+                    mtvNavigator.Enabled = true;
                     // After the load, the status text and progress bar are reset whatever the
                     // outcome.
-                    OurU53Pabc.Text = "";
-                    DqvU7WrMGQ.Value = 0;
+                    toolStrpLblMsg.Text = "";
+                    toolStripProgressBar1.Value = 0;
                 }));
             }
             else
             {
-                xRgUEphPKS.Enabled = true;
-                OurU53Pabc.Text = "";
-                DqvU7WrMGQ.Value = 0;
+                mtvNavigator.Enabled = true;
+                toolStrpLblMsg.Text = "";
+                toolStripProgressBar1.Value = 0;
             }
         }
         #endregion

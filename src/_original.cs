@@ -9,7 +9,6 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
-using wjvThLtSdBDUgjevZc;
 
 namespace PSTtoMBOXConverter
 {
@@ -104,17 +103,18 @@ namespace PSTtoMBOXConverter
         private void LoadFoldersWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             TreeNode rootNode = null;
-            if (File.Exists(Ld5At5tgff))
+            if (File.Exists(fileName))
             {
                 MethodInvoker addRootNode = delegate
                 {
-                    rootNode = xRgUEphPKS.Nodes.Add(Ld5At5tgff);
+                    // The open handlers have already added the file's root node; reuse it.
+                    rootNode = mtvNavigator.Nodes.Count > 0 ? mtvNavigator.Nodes[0] : mtvNavigator.Nodes.Add(fileName);
                 };
-                if (xRgUEphPKS.InvokeRequired)
+                if (mtvNavigator.InvokeRequired)
                 {
                     // Invoke blocks until the delegate has run, so rootNode is set before the loop
                     // adds children to it.
-                    xRgUEphPKS.Invoke(addRootNode);
+                    mtvNavigator.Invoke(addRootNode);
                 }
                 else
                 {
@@ -124,10 +124,10 @@ namespace PSTtoMBOXConverter
                 {
                     // The licence is applied before the storage is opened.
                     ApplyEmailLicense();
-                    DqKAhxDH77 = Aspose.Email.Outlook.Pst.PersonalStorage.FromFile(Ld5At5tgff);
-                    using (DqKAhxDH77)
+                    _PersonalStoreage = Aspose.Email.Outlook.Pst.PersonalStorage.FromFile(fileName);
+                    using (_PersonalStoreage)
                     {
-                        var subFolders = DqKAhxDH77.RootFolder.GetSubFolders();
+                        var subFolders = _PersonalStoreage.RootFolder.GetSubFolders();
                         foreach (FolderInfo folderInfo in subFolders)
                         {
                             TreeNode folderNode = null;
@@ -149,11 +149,11 @@ namespace PSTtoMBOXConverter
                                         folderNode.Text += T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(6604) + messageCount.ToString() + T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(6610);
                                     }
                                 };
-                                if (xRgUEphPKS.InvokeRequired)
+                                if (mtvNavigator.InvokeRequired)
                                 {
                                     // Because Invoke is synchronous, folderNode is assigned before
                                     // it is stored in the entry and passed down as the parent.
-                                    xRgUEphPKS.Invoke(addFolderNode);
+                                    mtvNavigator.Invoke(addFolderNode);
                                 }
                                 else
                                 {
@@ -164,10 +164,10 @@ namespace PSTtoMBOXConverter
                                 folderEntry.TreeNode = folderNode;
                                 // Entries are added parent first, then the children through the
                                 // recursion below, so the list follows the tree in pre-order.
-                                tJDAjE9lTI.Add(folderEntry);
+                                folderList.Add(folderEntry);
                                 // A failure inside this try skips only this folder and its
                                 // subtree; its siblings still load.
-                                AddSubFolders(DqKAhxDH77, folderInfo, folderNode);
+                                AddSubFolders(_PersonalStoreage, folderInfo, folderNode);
                             }
                             catch
                             {
@@ -179,15 +179,15 @@ namespace PSTtoMBOXConverter
                 {
                 }
             }
-            // On the worker thread the reset is handed to rs7Uh9kMP3 on the UI thread and the
+            // On the worker thread the reset is handed to treeView1_Expand on the UI thread and the
             // method returns. Otherwise the progress value and expansion are set directly.
-            if (xRgUEphPKS.InvokeRequired)
+            if (mtvNavigator.InvokeRequired)
             {
-                xRgUEphPKS.Invoke(new MethodInvoker(rs7Uh9kMP3));
+                mtvNavigator.Invoke(new MethodInvoker(treeView1_Expand));
                 return;
             }
-            DqvU7WrMGQ.Value = 0;
-            xRgUEphPKS.ExpandAll();
+            toolStripProgressBar1.Value = 0;
+            mtvNavigator.ExpandAll();
         }
         /// <summary>
         /// Walks the folder hierarchy depth first, adding one node and one list entry per folder.
@@ -216,9 +216,9 @@ namespace PSTtoMBOXConverter
                                 folderNode.Text = folderNode.Text + T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(6604) + messageCount.ToString() + T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(6610);
                             }
                         };
-                        if (xRgUEphPKS.InvokeRequired)
+                        if (mtvNavigator.InvokeRequired)
                         {
-                            xRgUEphPKS.Invoke(addFolderNode);
+                            mtvNavigator.Invoke(addFolderNode);
                         }
                         else
                         {
@@ -227,7 +227,7 @@ namespace PSTtoMBOXConverter
                         clsFolderList folderEntry = new clsFolderList();
                         folderEntry.folderInfo = folderInfo;
                         folderEntry.TreeNode = folderNode;
-                        tJDAjE9lTI.Add(folderEntry);
+                        folderList.Add(folderEntry);
                         AddSubFolders(storage, folderInfo, folderNode);
                     }
                     catch
@@ -251,24 +251,24 @@ namespace PSTtoMBOXConverter
         }
         private void ShowActivationForm_Click(object sender, EventArgs e)
         {
-            j1LOB5gQIfWnvG0uwO activationForm = null;
+            AboutForm activationForm = null;
             if (activationForm == null)
             {
-                activationForm = new j1LOB5gQIfWnvG0uwO();
+                activationForm = new AboutForm();
                 activationForm.Owner = this;
-                activationForm.CmfggefQyU(mhFAviPVij);
-                activationForm.hXZgUaFxu8(wxyAwLRTxY);
-                activationForm.xU28VA7peN(lc);
-                activationForm.MA18c1K0fy(JjJAH9NLYW);
+                activationForm.SetInitSetting(initSetting);
+                activationForm.SetTrvText(trvPstFileNameSelectedNode);
+                activationForm.Set_Lisence(lc);
+                activationForm.MessageMove(Text2);
                 activationForm.StartPosition = FormStartPosition.CenterScreen;
                 activationForm.FormClosed += (closedSender, closedArgs) =>
                 {
                     activationForm = null;
                 };
-                // ShowDialog is modal, so yxgTh1LOB runs only after the dialog has closed.
+                // ShowDialog is modal, so Set_ProductTitle_Activation runs only after the dialog has closed.
                 activationForm.ShowDialog();
             }
-            yxgTh1LOB();
+            Set_ProductTitle_Activation();
         }
         private void OpenWebsite_Click(object sender, EventArgs e)
         {
@@ -353,10 +353,10 @@ namespace PSTtoMBOXConverter
             {
                 String licenseText = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(6942);
                 Aspose.Email.License license = new Aspose.Email.License();
-                // Order matters: decrypt first, then i8m9S7DkR, then encode as UTF-8 for
+                // Order matters: decrypt first, then Decode, then encode as UTF-8 for
                 // SetLicense.
                 licenseText = DecryptLicense(licenseText);
-                String licenseXml = i8m9S7DkR(licenseText);
+                String licenseXml = Decode(licenseText);
                 Stream licenseStream = new MemoryStream(Encoding.UTF8.GetBytes(licenseXml));
                 // SetLicense reads from the current position, which must be the start of the
                 // stream.
