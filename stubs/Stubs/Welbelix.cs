@@ -1,6 +1,6 @@
 // Stand-in for ObjectListView (namespace Welbelix): a ListView in details view whose rows are
 // objects; each OLVColumn shows the row object's property named by its AspectName, and the first
-// column takes its image from its ImageGetter.
+// column takes its image key from its ImageGetter (any other answer means no image).
 using System;
 using System.Collections;
 using System.Linq;
@@ -53,10 +53,6 @@ namespace Welbelix
                     if (image is string)
                     {
                         item.ImageKey = (string)image;
-                    }
-                    else if (image is int)
-                    {
-                        item.ImageIndex = (int)image;
                     }
                 }
                 else
