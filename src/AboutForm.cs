@@ -74,7 +74,7 @@ namespace PSTtoMBOXConverter
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnOK;
             this.ClientSize = new Size(400, 249);
-            this.Controls.AddRange(new Control[] { this.txtDetails, this.btnOK });
+            this.Controls.AddRange(new Control[] { this.btnOK, this.txtDetails });
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
