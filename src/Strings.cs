@@ -6,7 +6,7 @@ namespace PSTtoMBOXConverter
         public const string appTitle = "PST to MBOX Converter";
         public const string appTitleTrial = "PST to MBOX Converter - Trial Version";
         public const string unlimited = "Licensed: unlimited";
-        public const string days = "Trial version: activate to export without limits";
+        public const string days = "Trial version";
         public const string facebook = "https://www.facebook.com/";
     }
 }
