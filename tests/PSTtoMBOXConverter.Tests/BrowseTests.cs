@@ -94,7 +94,7 @@ namespace PSTtoMBOXConverter.Tests
 
                 SelectFolder(form, "Notes", 2);
                 ObjectListView list = Get<ObjectListView>(form, "lstvMailHeader");
-                Folder(form, "Inbox").TreeView.SelectedNode = Folder(form, "Inbox");
+                Get<TreeView>(form, "mtvNavigator").SelectedNode = Folder(form, "Inbox");
                 Assert.Equal(rows, list.Items.Cast<OLVListItem>().Select(item => item.RowObject));
             }
         }
