@@ -341,9 +341,8 @@ namespace PSTtoMBOXConverter
         }
         private void ExportAllMail(object sender, System.EventArgs e)
         {
-            // Requires the navigator to have a root node. No child nodes under it means no folders
-            // have been loaded.
-            if (CountCheckedLeafNodes(mtvNavigator.Nodes[0].Nodes) == 0)
+            // No root node yet, or no checked folder under it, means nothing to export.
+            if (mtvNavigator.Nodes.Count == 0 || CountCheckedLeafNodes(mtvNavigator.Nodes[0].Nodes) == 0)
             {
                 MessageBox.Show("Load source before exporting");
                 return;
