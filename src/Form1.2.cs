@@ -223,7 +223,7 @@ namespace PSTtoMBOXConverter
 
                 text = System.Text.RegularExpressions.Regex.Replace(text, @"<.*?>", string.Empty, RegexOptions.IgnoreCase);
 
-                text = System.Text.RegularExpressions.Regex.Replace(text, " ", " ", RegexOptions.IgnoreCase);
+                text = System.Text.RegularExpressions.Regex.Replace(text, @"&nbsp;", " ", RegexOptions.IgnoreCase);
 
                 text = System.Text.RegularExpressions.Regex.Replace(text, @"&bull;", " * ", RegexOptions.IgnoreCase);
 
