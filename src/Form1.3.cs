@@ -36,15 +36,15 @@ namespace PSTtoMBOXConverter
 						{
 							if (recipient.RecipientType == MapiRecipientType.MAPI_TO)
 							{
-								toList = toList + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
+								toList = toList + (toList == "" ? "" : "; ") + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
 							}
 							if (recipient.RecipientType == MapiRecipientType.MAPI_CC)
 							{
-								ccList = ccList + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
+								ccList = ccList + (ccList == "" ? "" : "; ") + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
 							}
 							if (recipient.RecipientType == MapiRecipientType.MAPI_BCC)
 							{
-								bccList = bccList + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
+								bccList = bccList + (bccList == "" ? "" : "; ") + recipient.DisplayName + "<" + recipient.EmailAddress + ">";
 							}
 						}
 					}

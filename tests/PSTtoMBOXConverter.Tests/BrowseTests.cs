@@ -108,7 +108,7 @@ namespace PSTtoMBOXConverter.Tests
             {
                 SelectMessage(form, "Inbox", 2, 0);
                 Assert.Equal("Ann Lee <ann@example.com>", Get<TextBox>(form, "txtFrom").Text);
-                Assert.Equal("Bob Stone<bob@example.com>Eve<eve@example.com>", Get<TextBox>(form, "txtTo").Text);
+                Assert.Equal("Bob Stone<bob@example.com>; Eve<eve@example.com>", Get<TextBox>(form, "txtTo").Text);
                 Assert.Equal("Cy Ho<cy@example.com>", Get<TextBox>(form, "txtCc").Text);
                 Assert.Equal("Plan", Get<TextBox>(form, "txtSubject").Text);
                 // The attachment named ".." would leave the temp folder and is skipped.
