@@ -66,6 +66,15 @@ namespace PSTtoMBOXConverter.Tests
         }
 
         [Fact]
+        public void ANonBreakingSpaceInAnHtmlBodyStaysASpaceInPlainText()
+        {
+            using (Form1 form = StartForm())
+            {
+                Assert.Contains("one two", (string)Call(form, "ConvertHtmlToPlainText", "<p>one&nbsp;two</p>"));
+            }
+        }
+
+        [Fact]
         public void CheckingAFolderCarriesItsSubtree()
         {
             using (Form1 form = OpenStore(Store))
