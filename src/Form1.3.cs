@@ -561,8 +561,9 @@ namespace PSTtoMBOXConverter
 						webBrowserPreview.Url = new Uri(bodyFile);
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
+					MessageBox.Show(ex.Message);
 				}
 			}
 		}
