@@ -600,6 +600,9 @@ namespace PSTtoMBOXConverter
                     {
                         BackgroundWorker bw = new BackgroundWorker();
                         bw.DoWork += new DoWorkEventHandler(bw_DoWork_dowork);
+                        // Disabled before the worker starts, so the selection cannot change
+                        // before it reads searchResult.
+                        mtvNavigator.Enabled = false;
                         bw.RunWorkerAsync();
                     }
                     else
