@@ -301,9 +301,11 @@ namespace PSTtoMBOXConverter
             try
             {
                 // FileMode.Create truncates an existing file at this path.
-                FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write);
-                fileStream.Write(data, 0, data.Length);
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write))
+                {
+                    fileStream.Write(data, 0, data.Length);
+                    fileStream.Close();
+                }
                 return true;
             }
             catch (Exception ex)
