@@ -169,14 +169,16 @@ namespace PSTtoMBOXConverter
                                 // subtree; its siblings still load.
                                 AddSubFolders(_PersonalStoreage, folderInfo, folderNode);
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                mtvNavigator.Invoke(new MethodInvoker(delegate { MessageBox.Show(ex.Message); }));
                             }
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    mtvNavigator.Invoke(new MethodInvoker(delegate { MessageBox.Show(ex.Message); }));
                 }
             }
             // On the worker thread the reset is handed to treeView1_Expand on the UI thread and the
@@ -230,13 +232,15 @@ namespace PSTtoMBOXConverter
                         folderList.Add(folderEntry);
                         AddSubFolders(storage, folderInfo, folderNode);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        mtvNavigator.Invoke(new MethodInvoker(delegate { MessageBox.Show(ex.Message); }));
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                mtvNavigator.Invoke(new MethodInvoker(delegate { MessageBox.Show(ex.Message); }));
             }
         }
         private void NoOp_Click(object sender, EventArgs e)

@@ -57,6 +57,7 @@ namespace PSTtoMBOXConverter.Tests
         [Fact]
         public void AFileThatIsNotAStoreLeavesTheRootAlone()
         {
+            WhenShown<Form>(box => box.Close());
             using (Form1 form = OpenStore("not a store"))
             {
                 TreeNode root = Assert.Single(Get<TreeView>(form, "mtvNavigator").Nodes.Cast<TreeNode>());

@@ -99,13 +99,14 @@ namespace PSTtoMBOXConverter.Tests
             return form;
         }
 
-        // Runs act on the dialog of type T once a caller has shown it modally.
+        // Runs act on the dialog of type T, other than the main window, once a caller has shown
+        // it modally.
         public static void WhenShown<T>(Action<T> act) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 50 };
             timer.Tick += delegate
             {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible);
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible && !(form is Form1));
                 if (dialog != null)
                 {
                     timer.Dispose();
