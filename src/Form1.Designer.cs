@@ -23,8 +23,8 @@ namespace PSTtoMBOXConverter
         private string LkBAuyX7SY;
         private Lisense lc;
         private InitSetting initSetting;
-        private ImageList LpYAXAOidO;
-        private ImageList tJ7AW0ItZ4;
+        private ImageList smallImageList;
+        private ImageList largeImageList;
         private IconListManager attachmentIcons;
         private PersonalStorage _PersonalStoreage;
         private List<clsFolderList> folderList;
@@ -44,8 +44,8 @@ namespace PSTtoMBOXConverter
         private Label lblFilePath;
         private Label lblFileName;
         private ObjectListView lstvMailHeader;
-        private OLVColumn W0qUbhdbRX;
-        private OLVColumn QdgUpm077T;
+        private OLVColumn olvColumnNo;
+        private OLVColumn olvColumnAtt;
         private OLVColumn olvColumnFrom;
         private OLVColumn olvColumnSubject;
         private OLVColumn olvColumnDate;
@@ -72,8 +72,8 @@ namespace PSTtoMBOXConverter
             this.lblFilePath = new Label();
             this.lblFileName = new Label();
             this.lstvMailHeader = new ObjectListView();
-            this.W0qUbhdbRX = new OLVColumn();
-            this.QdgUpm077T = new OLVColumn();
+            this.olvColumnNo = new OLVColumn();
+            this.olvColumnAtt = new OLVColumn();
             this.olvColumnFrom = new OLVColumn();
             this.olvColumnSubject = new OLVColumn();
             this.olvColumnDate = new OLVColumn();
@@ -145,12 +145,12 @@ namespace PSTtoMBOXConverter
             //
             // lstvMailHeader
             //
-            this.W0qUbhdbRX.Text = "No";
-            this.W0qUbhdbRX.AspectName = "no";
-            this.W0qUbhdbRX.Width = 50;
-            this.QdgUpm077T.Text = "Att";
-            this.QdgUpm077T.AspectName = "Att";
-            this.QdgUpm077T.Width = 45;
+            this.olvColumnNo.Text = "No";
+            this.olvColumnNo.AspectName = "no";
+            this.olvColumnNo.Width = 50;
+            this.olvColumnAtt.Text = "Att";
+            this.olvColumnAtt.AspectName = "Att";
+            this.olvColumnAtt.Width = 45;
             this.olvColumnFrom.Text = "From";
             this.olvColumnFrom.AspectName = "From";
             this.olvColumnFrom.Width = 220;
@@ -160,7 +160,7 @@ namespace PSTtoMBOXConverter
             this.olvColumnDate.Text = "Date";
             this.olvColumnDate.AspectName = "Date";
             this.olvColumnDate.Width = 150;
-            this.lstvMailHeader.Columns.AddRange(new ColumnHeader[] { this.W0qUbhdbRX, this.QdgUpm077T, this.olvColumnFrom, this.olvColumnSubject, this.olvColumnDate });
+            this.lstvMailHeader.Columns.AddRange(new ColumnHeader[] { this.olvColumnNo, this.olvColumnAtt, this.olvColumnFrom, this.olvColumnSubject, this.olvColumnDate });
             this.lstvMailHeader.Dock = DockStyle.Fill;
             this.lstvMailHeader.HideSelection = false;
             this.lstvMailHeader.MultiSelect = false;

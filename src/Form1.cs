@@ -30,8 +30,8 @@ namespace PSTtoMBOXConverter
             QSHAO4ZAh8 = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xCB0);
             LkBAuyX7SY = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0xCDE);
             lc = new Lisense();
-            LpYAXAOidO = new ImageList();
-            tJ7AW0ItZ4 = new ImageList();
+            smallImageList = new ImageList();
+            largeImageList = new ImageList();
             initSetting = new InitSetting();
             folderList = new List<clsFolderList>();
             msgList = new List<MapiMessage>();
@@ -50,15 +50,15 @@ namespace PSTtoMBOXConverter
             mtvNavigator.Invoke(new MethodInvoker(FormMain_Show));
             try
             {
-                LpYAXAOidO.ColorDepth = ColorDepth.Depth32Bit;
-                tJ7AW0ItZ4.ColorDepth = ColorDepth.Depth32Bit;
-                LpYAXAOidO.ImageSize = new Size(16, 16);
-                tJ7AW0ItZ4.ImageSize = new Size(16, 16);
+                smallImageList.ColorDepth = ColorDepth.Depth32Bit;
+                largeImageList.ColorDepth = ColorDepth.Depth32Bit;
+                smallImageList.ImageSize = new Size(16, 16);
+                largeImageList.ImageSize = new Size(16, 16);
                 // The colour depth and size are set before the lists are handed to any control. If
                 // anything here throws, the list view is left without image lists.
-                attachmentIcons = new IconListManager(LpYAXAOidO, tJ7AW0ItZ4);
-                lvAttachments.SmallImageList = LpYAXAOidO;
-                lvAttachments.LargeImageList = tJ7AW0ItZ4;
+                attachmentIcons = new IconListManager(smallImageList, largeImageList);
+                lvAttachments.SmallImageList = smallImageList;
+                lvAttachments.LargeImageList = largeImageList;
             }
             catch
             {
@@ -73,12 +73,12 @@ namespace PSTtoMBOXConverter
 
         void InitColumnImageGetters()
         {
-            W0qUbhdbRX.ImageKey = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0x7C);
-            QdgUpm077T.ImageKey = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0x94);
+            olvColumnNo.ImageKey = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0x7C);
+            olvColumnAtt.ImageKey = T4Z5gNh0mLbRJkEKyW.P8b2KaMNcyT0a3a8R9.RRcHySuDrN(0x94);
 
             // The getters replace the static ImageKey set above, per row.
-            W0qUbhdbRX.ImageGetter = new ImageGetterDelegate(GetImgDefNDelFlag);
-            QdgUpm077T.ImageGetter = new ImageGetterDelegate(GetImgDefNDelFlagNAttchmnt);
+            olvColumnNo.ImageGetter = new ImageGetterDelegate(GetImgDefNDelFlag);
+            olvColumnAtt.ImageGetter = new ImageGetterDelegate(GetImgDefNDelFlagNAttchmnt);
         }
 
         void ToggleSelectedItemsCheck()
