@@ -131,8 +131,8 @@ namespace PSTtoMBOXConverter
             this.mtvNavigator.CheckBoxes = true;
             this.mtvNavigator.Dock = DockStyle.Fill;
             this.mtvNavigator.HideSelection = false;
-            this.mtvNavigator.AfterCheck += new TreeViewEventHandler(this.xRgUEphPKS_AfterCheck);
-            this.mtvNavigator.AfterSelect += new TreeViewEventHandler(this.xRgUEphPKS_AfterSelect);
+            this.mtvNavigator.AfterCheck += new TreeViewEventHandler(this.mtvNavigator_AfterCheck);
+            this.mtvNavigator.AfterSelect += new TreeViewEventHandler(this.mtvNavigator_AfterSelect);
             this.lblFilePath.AutoSize = true;
             this.lblFilePath.Dock = DockStyle.Bottom;
             this.lblFileName.AutoSize = true;

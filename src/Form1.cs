@@ -427,7 +427,7 @@ namespace PSTtoMBOXConverter
         {
         }
 
-        private void uneUDRBC5B_SelectionChanged(object sender, EventArgs e)
+        private void lstvMailHeader_SelectionChanged(object sender, EventArgs e)
         {
         }
         #endregion
@@ -537,7 +537,7 @@ namespace PSTtoMBOXConverter
             lastNode = null;
         }
 
-        private void xRgUEphPKS_AfterCheck(object sender, TreeViewEventArgs e)
+        private void mtvNavigator_AfterCheck(object sender, TreeViewEventArgs e)
         {
             mtvNavigator.Invoke(new MethodInvoker(treeView1_Begin));
             if (e.Node.Checked)
@@ -572,7 +572,7 @@ namespace PSTtoMBOXConverter
             return false;
         }
 
-        private void xRgUEphPKS_AfterSelect(object sender, TreeViewEventArgs e)
+        private void mtvNavigator_AfterSelect(object sender, TreeViewEventArgs e)
         {          
             try
             {
@@ -599,7 +599,7 @@ namespace PSTtoMBOXConverter
                     if (searchResult.MessageHeaderList == null)
                     {
                         BackgroundWorker bw = new BackgroundWorker();
-                        bw.DoWork += new DoWorkEventHandler(bw_DoWork_dowork);
+                        bw.DoWork += new DoWorkEventHandler(LoadFolderContentsWorker_DoWork);
                         // Disabled before the worker starts, so the selection cannot change
                         // before it reads searchResult.
                         mtvNavigator.Enabled = false;
@@ -621,7 +621,7 @@ namespace PSTtoMBOXConverter
             }
         }
 
-        private void bw_DoWork_dowork(object sender, DoWorkEventArgs e)
+        private void LoadFolderContentsWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mtvNavigator.InvokeRequired)
             {
