@@ -95,8 +95,8 @@ namespace PSTtoMBOXConverter
             fileMenu.DropDownItems.Add(new ToolStripSeparator());
             fileMenu.DropDownItems.Add("E&xit", null, this.Exit_Click);
             ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
-            helpMenu.DropDownItems.Add("&Activate...", null, this.activate_ForTrial_ByInstanceVariable);
-            helpMenu.DropDownItems.Add("&About...", null, this.aboutMenuitem_Design);
+            helpMenu.DropDownItems.Add("&Activate...", null, this.activateMenuItem_Click);
+            helpMenu.DropDownItems.Add("&About...", null, this.aboutMenuItem_Click);
             helpMenu.DropDownItems.Add(new ToolStripSeparator());
             helpMenu.DropDownItems.Add("&Help", null, this.OpenHelpLink_Click);
             helpMenu.DropDownItems.Add("&Support", null, this.OpenSupportLink_Click);
@@ -109,8 +109,8 @@ namespace PSTtoMBOXConverter
             this.toolStrip.Items.Add("Open", null, this.btnOpenEDB_Click);
             this.toolStrip.Items.Add("Export", null, this.ExportAllMail);
             this.toolStrip.Items.Add(new ToolStripSeparator());
-            this.toolStrip.Items.Add("Activate", null, this.bgWrkAppAct);
-            this.toolStrip.Items.Add("About", null, this.ShowActivationForm_Click);
+            this.toolStrip.Items.Add("Activate", null, this.ActivateButton_Click);
+            this.toolStrip.Items.Add("About", null, this.ShowAboutForm_Click);
             this.toolStrip.Items.Add("Facebook", null, this.button_FacebookVisit_Click);
             this.toolStrip.Items.Add(new ToolStripSeparator());
             this.toolStrip.Items.Add("Exit", null, this.button_Cancel_Click);

@@ -253,24 +253,24 @@ namespace PSTtoMBOXConverter
         private void NoOp2_Click(object sender, EventArgs e)
         {
         }
-        private void ShowActivationForm_Click(object sender, EventArgs e)
+        private void ShowAboutForm_Click(object sender, EventArgs e)
         {
-            AboutForm activationForm = null;
-            if (activationForm == null)
+            AboutForm aboutForm = null;
+            if (aboutForm == null)
             {
-                activationForm = new AboutForm();
-                activationForm.Owner = this;
-                activationForm.SetInitSetting(initSetting);
-                activationForm.SetTrvText(trvPstFileNameSelectedNode);
-                activationForm.Set_Lisence(lc);
-                activationForm.MessageMove(Text2);
-                activationForm.StartPosition = FormStartPosition.CenterScreen;
-                activationForm.FormClosed += (closedSender, closedArgs) =>
+                aboutForm = new AboutForm();
+                aboutForm.Owner = this;
+                aboutForm.SetInitSetting(initSetting);
+                aboutForm.SetTrvText(trvPstFileNameSelectedNode);
+                aboutForm.Set_Lisence(lc);
+                aboutForm.MessageMove(Text2);
+                aboutForm.StartPosition = FormStartPosition.CenterScreen;
+                aboutForm.FormClosed += (closedSender, closedArgs) =>
                 {
-                    activationForm = null;
+                    aboutForm = null;
                 };
                 // ShowDialog is modal, so Set_ProductTitle_Activation runs only after the dialog has closed.
-                activationForm.ShowDialog();
+                aboutForm.ShowDialog();
             }
             Set_ProductTitle_Activation();
         }

@@ -45,7 +45,7 @@ namespace PSTtoMBOXConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void activate_ForTrial_ByInstanceVariable(object sender, EventArgs e)
+        private void activateMenuItem_Click(object sender, EventArgs e)
         {
             ActivationForm actFrm = null;
             if (actFrm == null)
@@ -71,7 +71,7 @@ namespace PSTtoMBOXConverter
             Set_ProductTitle_Activation();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void aboutMenuitem_Design(object sender, EventArgs e)
+        private void aboutMenuItem_Click(object sender, EventArgs e)
         {
             AboutForm abForm = null;
             if (abForm == null)

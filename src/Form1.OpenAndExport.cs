@@ -286,7 +286,7 @@ namespace PSTtoMBOXConverter
             catch { MessageBox.Show("Sorry, but some issue in html to plaintext converstion.."); return html; }
         }
 
-        private void bgWrkAppAct(object sender, System.EventArgs e)
+        private void ActivateButton_Click(object sender, System.EventArgs e)
         {
             ActivationForm frmAct = null;
             if ((frmAct == null))

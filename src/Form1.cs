@@ -44,7 +44,7 @@ namespace PSTtoMBOXConverter
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            form_laodInit("");
+            form_loadInit("");
             // Invoke from the UI thread runs FormMain_Show synchronously before the image lists are
             // set up.
             mtvNavigator.Invoke(new MethodInvoker(FormMain_Show));
@@ -152,7 +152,7 @@ namespace PSTtoMBOXConverter
             }
         }
 
-        void copy2ClipActivationID()
+        void ShowActivationForm()
         {
             ActivationForm actFrm = null;
             if (actFrm == null)
@@ -423,7 +423,7 @@ namespace PSTtoMBOXConverter
             }
         }
 
-        void form_laodInit(string value)
+        void form_loadInit(string value)
         {
         }
 

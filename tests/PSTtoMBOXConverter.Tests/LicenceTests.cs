@@ -21,7 +21,7 @@ namespace PSTtoMBOXConverter.Tests
                         Get<TextBox>(dialog, "txtLicenseKey").Text = "ABCD-1234-EFGH";
                         Call(dialog, "btnActivate_Click", null, EventArgs.Empty);
                     });
-                    Call(form, "activate_ForTrial_ByInstanceVariable", null, EventArgs.Empty);
+                    Call(form, "activateMenuItem_Click", null, EventArgs.Empty);
                     using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyPath))
                     {
                         Assert.Equal(new object[] { "ABCD-1234-EFGH" }, Array.ConvertAll(key.GetValueNames(), key.GetValue));
@@ -105,7 +105,7 @@ namespace PSTtoMBOXConverter.Tests
                     shown = Get<TextBox>(dialog, "txtDetails").Text;
                     dialog.Close();
                 });
-                Call(form, "aboutMenuitem_Design", null, EventArgs.Empty);
+                Call(form, "aboutMenuItem_Click", null, EventArgs.Empty);
                 foreach (string value in new[] { "Converter", "Business", "ann@example.com", "2027-01-31", "Expired", Strings.days, "Inbox" })
                 {
                     Assert.Contains(value, shown);
