@@ -17,25 +17,24 @@ namespace PSTtoMBOXConverter
 {
     public partial class Form1 : System.Windows.Forms.Form
     {
-        private void LoadFolderContents(clsFolderList i)
+        private void LoadFolderContents(clsFolderList folderEntry)
         {
             try
             {
                 // Opens the store afresh for each folder and disposes it when this block ends, so
                 // _PersonalStoreage refers to an open store only inside this block.
-                using (var storage = _PersonalStoreage = Aspose.Email.Outlook.Pst.PersonalStorage.FromFile(fileName))
+                using (_PersonalStoreage = Aspose.Email.Outlook.Pst.PersonalStorage.FromFile(fileName))
                 {
-                    Aspose.Email.Outlook.Pst.FolderInfo fid = _PersonalStoreage.GetFolderById(i.folderInfo.EntryId);
+                    Aspose.Email.Outlook.Pst.FolderInfo fid = _PersonalStoreage.GetFolderById(folderEntry.folderInfo.EntryId);
                     if (fid != null)
                     {
-                        MethodInvoker mthIds = null;
                         MessageInfoCollection msgInfoCol = fid.GetContents();
 
                         // This method can run off the UI thread, so progress and status updates
                         // are marshalled through Invoke when required.
                         if (lblFilePath.InvokeRequired)
                         {
-                            lblFilePath.Invoke(mthIds = delegate
+                            lblFilePath.Invoke((MethodInvoker)delegate
                             {
                                 // The maximum is one above the message count because the bar value
                                 // goes from 0 to Count-1. For 10 messages the maximum is 11 and
@@ -61,9 +60,6 @@ namespace PSTtoMBOXConverter
                                 // i_cnt, so header numbers stay consecutive among loaded messages.
                                 try
                                 {
-
-                                    MethodInvoker m2 = null;
-                                    MethodInvoker mth = null;
 
                                     MapiMessage msg = _PersonalStoreage.ExtractMessage(messageInfo);
                                     msgList.Add(msg);
@@ -95,7 +91,7 @@ namespace PSTtoMBOXConverter
                                     {
                                         // Invoke runs synchronously, so the closure reads i_cnt
                                         // before the increment below.
-                                        this.lstvMailHeader.Invoke(m2 = delegate
+                                        this.lstvMailHeader.Invoke((MethodInvoker)delegate
                                         {
                                             toolStripProgressBar1.Value = i_cnt;
                                             lstvMailHeader.AddObject(tempheader);
@@ -114,7 +110,7 @@ namespace PSTtoMBOXConverter
 
                                     if (lblFilePath.InvokeRequired)
                                     {
-                                        lblFileName.Invoke(mth = delegate
+                                        lblFileName.Invoke((MethodInvoker)delegate
                                         {
                                             toolStrpLblMsg.Text = "Loading Message of Folder :" + i_cnt + " of " + msgInfoCol.Count + ", Subject:" + msg.Subject.ToString() + "..";
                                         });
@@ -137,8 +133,8 @@ namespace PSTtoMBOXConverter
                     }
 
                     // Assigned even when the folder lookup returns null or the folder is empty.
-                    i.MessageList = msgList;
-                    i.MessageHeaderList = msgListHeader;
+                    folderEntry.MessageList = msgList;
+                    folderEntry.MessageHeaderList = msgListHeader;
                 }
 
             }
@@ -374,11 +370,7 @@ namespace PSTtoMBOXConverter
                 
                 // SafeFileName has no directory. Lowercasing first lets the Replace remove ".PST"
                 // in any case, so "Archive.PST" gives the store name "archive".
-                string tempFilename = ofd.SafeFileName;
-                tempFilename = tempFilename.ToLower();
-                tempFilename = tempFilename.Replace(".pst", "");
-
-                storeName = tempFilename;
+                storeName = ofd.SafeFileName.ToLower().Replace(".pst", "");
                         
                 // The tree and header list are cleared before the worker starts, so results from
                 // the previous file are not mixed with the new one.
@@ -398,7 +390,7 @@ namespace PSTtoMBOXConverter
                             lstvMailHeader.ClearObjects();
                             lstvMailHeader.Rebuild();
                         }
-                        catch (Exception ex)
+                        catch
                         { }
                 });
 
@@ -439,11 +431,7 @@ namespace PSTtoMBOXConverter
             {
                 fileName = ofd.FileName;
 
-                string tempFilename = ofd.SafeFileName;
-                tempFilename = tempFilename.ToLower();
-                tempFilename = tempFilename.Replace(".pst", "");
-
-                storeName = tempFilename;
+                storeName = ofd.SafeFileName.ToLower().Replace(".pst", "");
 
                 this.mtvNavigator.Invoke((MethodInvoker)delegate
                 {
@@ -461,7 +449,7 @@ namespace PSTtoMBOXConverter
                         lstvMailHeader.ClearObjects();
                         lstvMailHeader.Rebuild();
                     }
-                    catch (Exception ex)
+                    catch
                     { }
                 });
 
