@@ -1,5 +1,4 @@
 using Aspose.Email.Outlook;
-using Welbelix;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -13,8 +12,7 @@ namespace PSTtoMBOXConverter
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnMessageSelected(object sender, EventArgs e)
 		{
-			object selectedObject = ((ObjectListView)lstvMailHeader).SelectedObject;
-			string messageNumber = "";
+			object selectedObject = lstvMailHeader.SelectedObject;
 			if (selectedObject == null)
 			{
 				return;
@@ -22,10 +20,9 @@ namespace PSTtoMBOXConverter
 			clsMessageHeader header = (clsMessageHeader)selectedObject;
 			if (header != null)
 			{
-				messageNumber = header.no.ToString();
 				try
 				{
-					int index = int.Parse(messageNumber);
+					int index = header.no;
 					MapiMessage message = (searchResult.MessageList != null) ? searchResult.MessageList[index] : msgList[index];
 					string toList = "";
 					string ccList = "";

@@ -438,8 +438,7 @@ namespace PSTtoMBOXConverter
         {
             TreeNode lastNode = null;
             int index = 0;
-            string subPathAgg;
-            subPathAgg = string.Empty;
+            string subPathAgg = string.Empty;
             foreach (string subPath in path.Split(pathSeparator))
             {
                 // Keys are the cumulative path with a trailing separator. For "A/B" with '/', the
@@ -534,7 +533,6 @@ namespace PSTtoMBOXConverter
                     lastNode = nodes[0];
                 }
             }
-            lastNode = null;
         }
 
         private void mtvNavigator_AfterCheck(object sender, TreeViewEventArgs e)
@@ -567,7 +565,7 @@ namespace PSTtoMBOXConverter
                 if (CheckAllChildNodes(childNode, isChecked))
                 {
                     return true;
-                };
+                }
             }
             return false;
         }
@@ -617,7 +615,7 @@ namespace PSTtoMBOXConverter
             }            
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
