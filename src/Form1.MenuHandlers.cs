@@ -7,44 +7,37 @@ namespace PSTtoMBOXConverter
 {
     public partial class Form1 : Form
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button_FacebookVisit_Click(object sender, EventArgs e)
         {
             // Process.Start with a plain string uses the shell, so the system's default handler
             // opens it.
             System.Diagnostics.Process.Start(Strings.facebook);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void button_Cancel_Click(object sender, EventArgs e)
         {
             this.Close();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void menuItem1_Click(object sender, EventArgs e)
         {
             // Sender and event args are passed as null, so BtbOpenMail must not depend on
             // them.
             BtbOpenMail(null, null);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void menuItem2_Click(object sender, EventArgs e)
         {
             // Sender and event args are passed as null, so ExportAllMail must not depend on
             // them.
             ExportAllMail(null, null);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Exit_Click(object sender, EventArgs e)
         {
             Close();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void menuItem3_Click(object sender, EventArgs e)
         {
             System.Diagnostics.Process.Start(Strings.facebook);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void activateMenuItem_Click(object sender, EventArgs e)
         {
             ActivationForm actFrm = null;
@@ -70,7 +63,6 @@ namespace PSTtoMBOXConverter
             // activation done in the dialog.
             Set_ProductTitle_Activation();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void aboutMenuItem_Click(object sender, EventArgs e)
         {
             AboutForm abForm = null;
@@ -93,7 +85,6 @@ namespace PSTtoMBOXConverter
                 
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormMain_Show()
         {
             mtvNavigator.ImageList = imageList1;
@@ -128,23 +119,19 @@ namespace PSTtoMBOXConverter
                 }
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Begin()
         {
             // Every BeginUpdate needs a matching EndUpdate call, or the tree stops repainting.
             mtvNavigator.BeginUpdate();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_End()
         {
             mtvNavigator.EndUpdate();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Disable()
         {
             mtvNavigator.Enabled = false;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void TreeViewGUIErrorClear()
         {
             // After an error, reset the progress bar and status text and let the user use the tree
@@ -153,42 +140,34 @@ namespace PSTtoMBOXConverter
             toolStrpLblMsg.Text = "";
             mtvNavigator.Enabled = true;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void FormMain_CloseError(object sender, FormClosedEventArgs e)
         {
 
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void trvFileFolders_Clear()
         {
             mtvNavigator.Nodes.Clear();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Enable()
         {
             mtvNavigator.Enabled = true;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void realObjectListView_Clear()
         {
             lstvMailHeader.ClearObjects();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LV_Mailinfo_Clear()
         {
             mtvNavigator.Nodes.Clear();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void TreeView_Enable()
         {
             mtvNavigator.Enabled = true;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void realObjectListView1_Clear()
         {
             lstvMailHeader.ClearObjects();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void treeView1_Expand()
         {
             toolStripProgressBar1.Value = 0;

@@ -1,7 +1,6 @@
 using Aspose.Email.Outlook;
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
 
@@ -9,7 +8,6 @@ namespace PSTtoMBOXConverter
 {
 	public partial class Form1 : Form
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnMessageSelected(object sender, EventArgs e)
 		{
 			object selectedObject = lstvMailHeader.SelectedObject;
