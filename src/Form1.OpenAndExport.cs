@@ -285,7 +285,7 @@ namespace PSTtoMBOXConverter
         private void ActivateButton_Click(object sender, System.EventArgs e)
         {
             ActivationForm frmAct = null;
-            if ((frmAct == null))
+            if (frmAct == null)
             {
                 // The main form stays disabled while the dialog is open and is re-enabled by the
                 // FormClosed handler.
@@ -353,9 +353,6 @@ namespace PSTtoMBOXConverter
             frm.FolderList = folderList;
             frm.DestinationStoreName = storeName;
             frm.StartPosition = FormStartPosition.CenterScreen;
-            frm.FormClosed += delegate
-            {                
-            };
             frm.ShowDialog();
         }
         private void BtbOpenMail(object sender, System.EventArgs e)

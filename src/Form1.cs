@@ -160,9 +160,6 @@ namespace PSTtoMBOXConverter
                 actFrm = new ActivationForm();
                 actFrm.Owner = this;
                 actFrm.StartPosition = FormStartPosition.CenterScreen;
-                actFrm.FormClosed += delegate
-                {
-                };
                 // ShowDialog blocks until the activation form closes.
                 actFrm.ShowDialog();
             }
